@@ -1,0 +1,34 @@
+using System;
+using System.IO.Ports;
+
+namespace TorreVik.Controller
+{
+    public class TouchKeyFunction : AbstractOSDOperation
+    {
+        public TouchKeyFunction(SerialPort serialPort, Byte[] sendCmd, int sendCmdLen)
+        {
+            Serial = serialPort;
+            SendCmd = sendCmd;
+            SendCmdLen = sendCmdLen;
+        }
+
+        public override void ProccessDataFromMCU()
+        {
+        }
+
+        public override byte[] QueryDataFromMCU()
+        {
+            return ReceiveResponseDataFromMCU();
+        }
+        private void SendCommandToMCU()
+        {
+            Serial.Write(SendCmd, 0, SendCmdLen);
+        }
+        private byte[] ReceiveResponseDataFromMCU()
+        {
+            Byte[] recvbuf = new Byte[256];//給新建空間出來做緩衝區**請根據需求調整大小
+            Serial.Read(recvbuf, 0, 256);//從SerialPort讀取內容
+            return recvbuf;
+        }
+    }
+}
