@@ -12,6 +12,7 @@ using System.Security.Principal;
 using System.Security.AccessControl;
 using Microsoft.Win32;
 using System.ServiceProcess;
+using TorreVik.Controller;
 
 namespace MCUInterface
 {
@@ -275,10 +276,10 @@ namespace MCUInterface
             switch(OSDConfig)
             {
                 case (int)DefOSDConfig.OSD_CONFIG_DISABLED:
-                    rbOSDConfigON.IsChecked = true;
+                    rbOSDConfigOFF.IsChecked = true;
                     break;
                 case (int)DefOSDConfig.OSD_CONFIG_ENABLE:
-                    rbOSDConfigOFF.IsChecked = true;
+                    rbOSDConfigON.IsChecked = true;
                     break;
             }
         }

@@ -6,7 +6,7 @@ namespace TouchUI
     /// <summary>
     /// Interaction logic for App.xaml 
     /// </summary>
-    public partial class App : Application
+    public partial class App : FuncButtonTouch.App
     {
     }
 }

@@ -196,8 +196,8 @@ namespace TorreVik.Controller
 
         /// <summary>
         /// Subtracts each byte from 0xFF, then adds 0xFF and 1, which is a net add of 0 modulo 256.
-        /// The result is the two's complement of the byte sum, so the bytes plus the checksum total
-        /// zero. For bytes summing to 0x10, the result is 0xF0.
+        /// The result is 0xFF minus the byte sum, so the bytes plus the checksum total 0xFF. For
+        /// bytes summing to 0x10, the result is 0xEF.
         /// </summary>
         private byte CalculateIHCHK(byte[] sendCmd, int sendCmdLen)
         {

@@ -1,0 +1,28 @@
+#!/usr/bin/env bash
+# Starts or stops the panel service (TorreVik.exe, MxPanelConfigService) here, under mono-service,
+# with its stand-ins: the MCU (mcu.py on a pty linked as COM<n> in the service folder, with the
+# panel values of PANEL_JSON, default stubs/panel.json), the pty shim (libptyshim.so, preloaded)
+# and WMI (the System.Management stand-in, whose baseboard ConfigOptions are BASEBOARD_CONFIG_OPTIONS).
+#   bash stubs/service.sh start|stop [SERVICE_FOLDER]   (default: TorreVik's Debug build output)
+set -eu
+stubs=$(cd "$(dirname "$0")" && pwd)
+dir=$(cd "${2:-$stubs/../003_TorreVik/src/bin/Debug/net48}" && pwd)
+case "$1" in
+start)
+  export BASEBOARD_CONFIG_OPTIONS=${BASEBOARD_CONFIG_OPTIONS:-"Board rev 1.0;PANELPC-01 15IN"}
+  com=$(sed -n 's/.*"COM": *\([0-9]*\).*/\1/p' "$dir"/SeltaDorProfile/*.json | head -n 1)
+  rm -f "$dir/COM$com"
+  python3 "$stubs/mcu.py" "$dir/COM$com" "${PANEL_JSON:-$stubs/panel.json}" 2>>"$dir/mcu.log" &
+  echo $! > "$dir/mcu.pid"
+  for _ in $(seq 50); do [ -e "$dir/COM$com" ] && break; sleep 0.1; done
+  cd "$dir"
+  LD_PRELOAD="$dir/libptyshim.so" MONO_IOMAP=all mono-service -d:"$dir" -l:"$dir/service.lock" "$dir/TorreVik.exe"
+  ;;
+stop)
+  pid=$(cat "$dir/service.lock")
+  kill "$pid"
+  while kill -0 "$pid" 2>/dev/null; do sleep 0.1; done
+  kill "$(cat "$dir/mcu.pid")" 2>/dev/null || true
+  rm -f "$dir/service.lock" "$dir/mcu.pid"
+  ;;
+esac
