@@ -12,7 +12,7 @@ start)
   export BASEBOARD_CONFIG_OPTIONS=${BASEBOARD_CONFIG_OPTIONS:-"Board rev 1.0;PANELPC-01 15IN"}
   com=$(sed -n 's/.*"COM": *\([0-9]*\).*/\1/p' "$dir"/SeltaDorProfile/*.json | head -n 1)
   rm -f "$dir/COM$com"
-  python3 "$stubs/mcu.py" "$dir/COM$com" "${PANEL_JSON:-$stubs/panel.json}" 2>>"$dir/mcu.log" &
+  python3 "$stubs/mcu.py" "$dir/COM$com" "${PANEL_JSON:-$stubs/panel.json}" >>"$dir/mcu.log" 2>&1 &
   echo $! > "$dir/mcu.pid"
   for _ in $(seq 50); do [ -e "$dir/COM$com" ] && break; sleep 0.1; done
   cd "$dir"
@@ -21,8 +21,9 @@ start)
 stop)
   pid=$(cat "$dir/service.lock")
   kill "$pid"
-  while kill -0 "$pid" 2>/dev/null; do sleep 0.1; done
+  for _ in $(seq 100); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
   kill "$(cat "$dir/mcu.pid")" 2>/dev/null || true
-  rm -f "$dir/service.lock" "$dir/mcu.pid"
+  rm -f "$dir/mcu.pid"
+  ! kill -0 "$pid" 2>/dev/null && rm -f "$dir/service.lock"
   ;;
 esac

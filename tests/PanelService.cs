@@ -64,7 +64,8 @@ namespace PanelConfigSuite.Tests
         {
             Folder = Programs.NewFolder();
             string output = Programs.OutputOf("003_TorreVik");
-            foreach (string file in Directory.GetFiles(output, "*", SearchOption.AllDirectories))
+            foreach (string file in new[] { "*.exe", "*.dll", "*.config", "*.so", "SeltaDorProfile/*.json" }
+                .SelectMany(pattern => Directory.GetFiles(Path.Combine(output, Path.GetDirectoryName(pattern)), Path.GetFileName(pattern))))
             {
                 string copy = Path.Combine(Folder, file.Substring(output.Length + 1));
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Pipes;
 using System.Text;
-using System.Threading.Tasks;
 
 namespace MCUInterface
 {
@@ -35,7 +34,7 @@ namespace MCUInterface
         protected int Get(List<int> query, ref int value)
         {
             byte[] answer;
-            int status = Exchange(query, out answer);
+            int status = Exchange(_command, query, out answer);
             if (status == (int)DefStatus.SELMERIA_SUCCESS)
             {
                 value = BitConverter.ToInt32(answer, 0);
@@ -46,42 +45,58 @@ namespace MCUInterface
         protected int Set(int value)
         {
             byte[] answer;
-            return Exchange(new List<int> { value }, out answer);
+            return Exchange(_command, new List<int> { value }, out answer);
         }
 
-        private int Exchange(List<int> value, out byte[] answer)
+        /// <summary>
+        /// Sends one request to the service; answer receives the data of the MCU's reply.
+        /// </summary>
+        public static int Exchange(string command, List<int> value, out byte[] answer)
         {
             answer = null;
-            using (NamedPipeClientStream npClient = new NamedPipeClientStream(".", _pipeName, PipeDirection.InOut))
+            Message request = new Message { Direction = MSG_DIRECTION.TO_SERVER, Type = command, Value = value };
+            byte[] sendData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(request));
+            for (int attempt = 1; ; attempt++)
             {
-                try
+                using (NamedPipeClientStream npClient = new NamedPipeClientStream(".", _pipeName, PipeDirection.InOut))
                 {
-                    npClient.Connect(_connectTimeout);
-                }
-                catch (Exception e) when (e is TimeoutException || e is IOException)
-                {
-                    return (int)DefStatus.SELMERIA_SERVICE_NOT_FOUND;
-                }
+                    try
+                    {
+                        npClient.Connect(_connectTimeout);
+                    }
+                    catch (Exception e) when (e is TimeoutException || e is IOException)
+                    {
+                        return (int)DefStatus.SELMERIA_SERVICE_NOT_FOUND;
+                    }
 
-                Message request = new Message { Direction = MSG_DIRECTION.TO_SERVER, Type = _command, Value = value };
-                byte[] sendData = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(request));
-                MemoryStream recvData = new MemoryStream();
-                try
-                {
-                    // The service reads the request in one read, and closes the pipe after its answer.
-                    npClient.Write(sendData, 0, sendData.Length);
-                    Task copy = npClient.CopyToAsync(recvData);
-                    if (!copy.Wait(_answerTimeout) || recvData.Length == 0)
+                    MemoryStream recvData = new MemoryStream();
+                    try
+                    {
+                        // The service reads the request in one read, and closes the pipe after its answer.
+                        npClient.Write(sendData, 0, sendData.Length);
+                        if (!npClient.CopyToAsync(recvData).Wait(_answerTimeout))
+                        {
+                            return (int)DefStatus.SELMERIA_NO_RESPONSE;
+                        }
+                    }
+                    catch (Exception e) when (e is IOException || e is AggregateException)
+                    {
+                        // Off Windows, a connection made while the service closes its previous pipe
+                        // is reset before the service reads it: that request is sent again.
+                        if (recvData.Length == 0 && attempt < 3)
+                        {
+                            continue;
+                        }
+                        return (int)DefStatus.SELMERIA_NO_RESPONSE;
+                    }
+
+                    if (recvData.Length == 0)
                     {
                         return (int)DefStatus.SELMERIA_NO_RESPONSE;
                     }
+                    answer = recvData.ToArray();
+                    return (int)DefStatus.SELMERIA_SUCCESS;
                 }
-                catch (Exception e) when (e is IOException || e is AggregateException)
-                {
-                    return (int)DefStatus.SELMERIA_NO_RESPONSE;
-                }
-                answer = recvData.ToArray();
-                return (int)DefStatus.SELMERIA_SUCCESS;
             }
         }
     }
