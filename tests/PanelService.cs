@@ -95,6 +95,7 @@ namespace PanelConfigSuite.Tests
         public void Dispose()
         {
             Stop();
+            Directory.Delete(Folder, true);
         }
 
         private void Script(string verb)
