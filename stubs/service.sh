@@ -17,6 +17,12 @@ start)
   for _ in $(seq 50); do [ -e "$dir/COM$com" ] && break; sleep 0.1; done
   cd "$dir"
   LD_PRELOAD="$dir/libptyshim.so" MONO_IOMAP=all mono-service -d:"$dir" -l:"$dir/service.lock" "$dir/TorreVik.exe"
+  # mono-service catches SIGTERM, which runs OnStop, only once OnStart has returned: wait for that.
+  for _ in $(seq 300); do
+    caught=$(sed -n 's/^SigCgt:\s*//p' "/proc/$(cat "$dir/service.lock" 2>/dev/null)/status" 2>/dev/null || true)
+    [ -n "$caught" ] && (( 0x$caught & 0x4000 )) && break
+    sleep 0.1
+  done
   ;;
 stop)
   pid=$(cat "$dir/service.lock")

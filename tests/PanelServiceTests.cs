@@ -124,6 +124,7 @@ namespace PanelConfigSuite.Tests
 
                 service.Stop();
 
+                Assert.True(await Task.WhenAny(received, Task.Delay(10000)) == received, "nothing came on touchKeyUI");
                 Assert.Equal("Close", await received);
                 Assert.False(Directory.Exists("/proc/" + pid), "the service is still running");
             }
