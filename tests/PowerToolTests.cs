@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -6,9 +7,11 @@ namespace PanelConfigSuite.Tests
     /// <summary>
     /// mx-5Gpower-ctl run as a user runs it, on the stand-in power library.
     /// </summary>
-    public class PowerToolTests
+    public class PowerToolTests : IDisposable
     {
         private readonly string folder = Programs.NewFolder();
+
+        public void Dispose() => Directory.Delete(folder, true);
 
         private (int Code, string Output, string Error) Tool(string arguments)
         {
