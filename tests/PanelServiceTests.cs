@@ -131,13 +131,15 @@ namespace PanelConfigSuite.Tests
         }
 
         [Fact]
-        public void UnknownRequestType_IsLogged()
+        public void UnknownRequestType_IsLoggedAndTheNextRequestIsServed()
         {
             using (var service = new PanelService())
             {
                 byte[] answer;
                 Assert.NotEqual((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("XYZ", new[] { 1 }.ToList(), out answer));
                 Assert.Contains("Exception of type 'System.Exception' was thrown.", service.LogText);
+                Assert.Equal((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("BLI", new[] { 4 }.ToList(), out answer));
+                Assert.Equal(4, BitConverter.ToInt32(answer, 0));
             }
         }
     }

@@ -79,6 +79,9 @@ namespace TorreVik.Controller
             catch (Exception e)
             {
                 logger.LogEvent(e.Message);
+                _npServer.Close();
+                _npServer = null;
+                BeginCommunication();
             }
         }
 
