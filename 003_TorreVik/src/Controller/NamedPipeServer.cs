@@ -71,14 +71,13 @@ namespace TorreVik.Controller
                 MCUData.ProccessDataFromMCU();
 
                 SendMsgToUtility();
-
-                _npServer.Close();
-                _npServer = null;
-                BeginCommunication();
             }
             catch (Exception e)
             {
                 logger.LogEvent(e.Message);
+            }
+            finally
+            {
                 _npServer.Close();
                 _npServer = null;
                 BeginCommunication();
