@@ -8,15 +8,18 @@ UART packets the service sends (attn, addr, three command letters, length, heade
 length data bytes and a data checksum when length > 0), drops those whose checksums are wrong, and
 answers the others in the same layout. PANEL_JSON holds the panel's starting values: one number for
 each one-byte setting, the text of each information command, and the ECDIS RGB groups ("RGB").
-Writes are kept in memory, so a later read returns what was written.
+Writes are kept in memory, so a later read returns what was written. Like a slow MCU, it sends a
+reply's header first and its data MCU_REPLY_PAUSE seconds later (default 0).
 """
 import json
 import os
 import sys
+import time
 import tty
 
 TEXT_COMMANDS = ("SWI", "SNB", "CNB", "SWK", "TYP", "MAN", "PIS")
 READ = ord("?")
+PAUSE = float(os.environ.get("MCU_REPLY_PAUSE", "0"))
 
 
 def packet_with(attn, addr, cmd, data):
@@ -85,7 +88,9 @@ def main():
         while packet is not None:
             reply = answer(state, packet)
             if reply:
-                os.write(master, reply)
+                os.write(master, reply[:7])
+                time.sleep(PAUSE)
+                os.write(master, reply[7:])
             packet, buf = take_packet(buf)
 
 

@@ -142,5 +142,28 @@ namespace PanelConfigSuite.Tests
                 Assert.Equal(4, BitConverter.ToInt32(answer, 0));
             }
         }
+
+        [Fact]
+        public void RepliesThatComeInPieces_AreReadWhole()
+        {
+            // The MCU sends each reply's data 0.7 s after its header: later than the service's
+            // first read for BLI (0.1 s) and DL? (0.5 s).
+            Environment.SetEnvironmentVariable("MCU_REPLY_PAUSE", "0.7");
+            try
+            {
+                using (new PanelService())
+                {
+                    byte[] answer;
+                    Assert.Equal((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("BLI", new[] { 4 }.ToList(), out answer));
+                    Assert.Equal(4, BitConverter.ToInt32(answer, 0));
+                    Assert.Equal((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("DL?", new[] { 0 }.ToList(), out answer));
+                    Assert.Equal(3, BitConverter.ToInt32(answer, 0)); // the RGB groups of stubs/panel.json
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MCU_REPLY_PAUSE", null);
+            }
+        }
     }
 }

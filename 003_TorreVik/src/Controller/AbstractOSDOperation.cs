@@ -15,5 +15,18 @@ namespace TorreVik.Controller
         public abstract byte[] QueryDataFromMCU();
 
         public abstract void ProccessDataFromMCU();
+
+        /// <summary>
+        /// Reads the MCU's reply into recvbuf until its header and the data bytes that its length
+        /// byte announces are in, however many reads the reply takes.
+        /// </summary>
+        protected void ReceiveReply(byte[] recvbuf)
+        {
+            int count = 0;
+            do
+            {
+                count += Serial.Read(recvbuf, count, recvbuf.Length - count);
+            } while (count < recvbuf.Length && (count <= UARTCommand._lenPosition || count < UARTCommand._lenPosition + 2 + recvbuf[UARTCommand._lenPosition]));
+        }
     }
 }

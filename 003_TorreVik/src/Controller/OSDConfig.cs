@@ -31,7 +31,7 @@ namespace TorreVik.Controller
         private byte[] ReceiveResponseDataFromMCU()
         {
             Byte[] recvbuf = new Byte[256];//給256新建空間出來做緩衝區**請根據需求調整大小
-            Serial.Read(recvbuf, 0, 256);//從SerialPort讀取內容
+            ReceiveReply(recvbuf);//從SerialPort讀取內容
             return recvbuf;
         }
     }
