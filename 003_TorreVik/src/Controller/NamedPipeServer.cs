@@ -239,6 +239,7 @@ namespace TorreVik.Controller
         private void StartFuncButtonTouchUtility()
         {
             string processName = Path.GetFileNameWithoutExtension(@".\FuncButtonTouch.exe");
+            int attempts = 0; // the task is run at most 5 times
             do
             {
                 if (Process.GetProcessesByName(processName).Length == 0)
@@ -270,12 +271,16 @@ namespace TorreVik.Controller
                         Console.WriteLine(ex.Message);
                         logger.LogEvent("Fail to start FuncButtonTouch.exe");
                     }
+                    finally
+                    {
+                        p.Dispose();
+                    }
                 }
                 else
                 {
                     break;
                 }
-            } while (true);
+            } while (++attempts < 5);
         }
     }
 }
