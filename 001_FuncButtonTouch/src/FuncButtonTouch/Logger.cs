@@ -7,8 +7,6 @@ namespace FuncButtonTouch
     /// <summary>Logger.</summary>
     public class Logger
     {
-        private string logPath;
-
         private int logSize;
 
         /// <summary>
@@ -61,14 +59,15 @@ namespace FuncButtonTouch
         public void LogEvent(string message)
         {
             // Without a configured path, falls back to a dated file under the current directory,
-            // shaped <cwd>\yyyy\MM\yyyy-MM-dd.txt, and keeps that path for later calls.
-            if (string.IsNullOrEmpty(this.LogPath))
+            // shaped <cwd>\yyyy\MM\yyyy-MM-dd.txt, taken anew at each call.
+            string path = this.LogPath;
+            if (string.IsNullOrEmpty(path))
             {
-                this.LogPath = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", Directory.GetCurrentDirectory(), DateTime.Now);                
+                path = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", Directory.GetCurrentDirectory(), DateTime.Now);                
             }
 
             // write log file
-            FileInfo fileInfo = new FileInfo(this.LogPath);
+            FileInfo fileInfo = new FileInfo(path);
             // File.AppendAllText does not create folders, so the year and month directories must
             // exist before writing.
             if (!fileInfo.Directory.Exists)
@@ -79,7 +78,7 @@ namespace FuncButtonTouch
             string allmessage = string.Format("{0:yyyy/MM/dd HH:mm:ss} {1}", DateTime.Now, message) + System.Environment.NewLine;
             // Each call opens, appends and closes the file in UTF-16, and a byte-order mark is
             // written only when the file is new.
-            File.AppendAllText(this.LogPath, allmessage, Encoding.Unicode);
+            File.AppendAllText(path, allmessage, Encoding.Unicode);
         }
 
         /// <summary>
@@ -89,7 +88,7 @@ namespace FuncButtonTouch
         public void SetLogPath(string logPath)
         {
             Console.Write("Logger : SetLogPath");
-            this.logPath = logPath;
+            this.LogPath = logPath;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ namespace TorreVik.Controller
     public class Logger
     {
         private static readonly object LockFile = new object(); //定義靜態鎖
-        private string logPath;
 
         private int logSize;
 
@@ -29,12 +28,13 @@ namespace TorreVik.Controller
 
         public void LogEvent(string message)
         {
-            if (string.IsNullOrEmpty(LogPath))
+            string path = LogPath;
+            if (string.IsNullOrEmpty(path))
             {
-                LogPath = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", AppDomain.CurrentDomain.BaseDirectory, DateTime.Now);
+                path = string.Format("{0}\\{1:yyyy}\\{1:MM}\\{1:yyyy-MM-dd}.txt", AppDomain.CurrentDomain.BaseDirectory, DateTime.Now);
             }
 
-            FileInfo fi = new FileInfo(LogPath);
+            FileInfo fi = new FileInfo(path);
 
             if (!fi.Directory.Exists)
             {
@@ -44,7 +44,7 @@ namespace TorreVik.Controller
             lock (LockFile)
             {
                 // 開啟文字檔
-                using (FileStream fs = new FileStream(LogPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (FileStream fs = new FileStream(path, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
@@ -60,7 +60,7 @@ namespace TorreVik.Controller
         public void SetLogPath(string logPath)
         {
             Console.Write("Logger : SetLogPath");
-            this.logPath = logPath;
+            LogPath = logPath;
         }
 
         public void SetLogSize(int logSize)
