@@ -170,10 +170,19 @@ namespace FuncButtonTouch
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {        
 
-           // Writing under HKEY_LOCAL_MACHINE needs administrative rights. A failure throws out of
-           // this handler before the cached fields change.
-           Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SELMERIA\PanelConfig\FunctionButton", "ExecutableFile", FileText.Text);
-           Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SELMERIA\PanelConfig\FunctionButton", "ArgumentsString", ArgumentsText.Text);;
+           // Writing under HKEY_LOCAL_MACHINE needs administrative rights. Without them the failure
+           // is logged and shown, and the window stays open with the cached fields unchanged.
+           try
+           {
+               Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SELMERIA\PanelConfig\FunctionButton", "ExecutableFile", FileText.Text);
+               Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\SELMERIA\PanelConfig\FunctionButton", "ArgumentsString", ArgumentsText.Text);;
+           }
+           catch (Exception error) when (error is UnauthorizedAccessException || error is System.Security.SecurityException)
+           {
+               eventlogger.LogEvent("Apply Fail:" + error.Message);
+               MessageBox.Show(error.Message, "Error", MessageBoxButton.OK);
+               return;
+           }
            
             executableFile = FileText.Text;
             argumentsString = ArgumentsText.Text;
@@ -227,6 +236,7 @@ namespace FuncButtonTouch
 
                 };
                 process.Start();
+                process.Dispose(); // the program runs on; only its handle is released
                 // A value of 0 only means the process was started. Its exit is never waited for.
                 iReturn = 0;
              }

@@ -23,7 +23,7 @@ namespace FuncButtonTouch
         /// <param name="bInitialOwner">TRUE then the calling thread obtains initial ownership of the mutex object. Otherwise, the calling thread does not obtain ownership of the mutex. </param>
         /// <param name="lpName">The name of the mutex object.</param>
         /// <returns>If the function succeeds, the return value is a handle to the mutex object. If the named mutex object existed before the function call, the function returns a valid handle to the existing object and GetLastError returns ERROR_ALREADY_EXISTS.</returns>
-        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]
         public static extern IntPtr CreateMutex(IntPtr lpMutexAttributes, bool bInitialOwner, string lpName);
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace FuncButtonTouch
         /// <param name="hMutex">A handle to the mutex object.</param>
         /// <returns>If the function succeeds, the return value is nonzero.
         /// If the function fails, the return value is zero.</returns>
-        [DllImport("kernel32", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("kernel32", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.StdCall)]
         public static extern bool ReleaseMutex(IntPtr hMutex);
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace FuncButtonTouch
         /// </summary>
         /// <param name="hObject">A valid handle to an open object.</param>
         /// <returns>If the function succeeds, the return value is nonzero.</returns>
-        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("kernel32", CharSet = CharSet.Unicode, SetLastError = true, CallingConvention = CallingConvention.StdCall)]
         public static extern bool CloseHandle(IntPtr hObject);
 
         /// <summary>
