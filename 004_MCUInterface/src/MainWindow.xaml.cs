@@ -184,9 +184,9 @@ namespace MCUInterface
         private void GetExecutionFilePathFromRegistry()
         {
             // Registry.GetValue returns string.Empty here when the value is absent under an
-            // existing key.
-            ExecutableFile = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\SELMERIA\\PanelConfig\\FunctionButton", "ExecutableFile", string.Empty).ToString();
-            ArgumentsString = Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\SELMERIA\\PanelConfig\\FunctionButton", "ArgumentsString", string.Empty).ToString();
+            // existing key, and null when the key itself is missing; both read as empty.
+            ExecutableFile = (Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\SELMERIA\\PanelConfig\\FunctionButton", "ExecutableFile", string.Empty) ?? string.Empty).ToString();
+            ArgumentsString = (Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\SELMERIA\\PanelConfig\\FunctionButton", "ArgumentsString", string.Empty) ?? string.Empty).ToString();
         }
 
         /// <summary>
@@ -369,11 +369,11 @@ namespace MCUInterface
         private void BgwMCUConfiguration_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Runs on the UI thread for every Apply except the LED one. A result of 0 counts as
-            // success, and any success also rewrites the registry with the current ExecutableFile
-            // and ArgumentsString. Those two fields are only refreshed from the text boxes when
-            // "Program execution" is applied, so other Apply buttons write back the values already
-            // held.
-            if ((int)e.Result == 0)
+            // success and a worker that threw as failure. Any success also rewrites the registry
+            // with the current ExecutableFile and ArgumentsString. Those two fields are only
+            // refreshed from the text boxes when "Program execution" is applied, so other Apply
+            // buttons write back the values already held.
+            if (e.Error == null && (int)e.Result == 0)
             {
                 WriteExecutionFilePathToRegistry();
 
