@@ -22,11 +22,12 @@ namespace TorreVik.Controller
         /// </summary>
         protected void ReceiveReply(byte[] recvbuf)
         {
+            int lenIndex = UARTCommand._lenPosition;
             int count = 0;
             do
             {
                 count += Serial.Read(recvbuf, count, recvbuf.Length - count);
-            } while (count < recvbuf.Length && (count <= UARTCommand._lenPosition || count < UARTCommand._lenPosition + 2 + recvbuf[UARTCommand._lenPosition]));
+            } while (count < recvbuf.Length && (count <= lenIndex || count < lenIndex + 2 + recvbuf[lenIndex]));
         }
     }
 }
