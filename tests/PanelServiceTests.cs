@@ -32,7 +32,7 @@ namespace PanelConfigSuite.Tests
             return answer;
         }
 
-        private static int Number(string type, params int[] value)
+        internal static int Number(string type, params int[] value)
         {
             byte[] answer = Request(type, value);
             Assert.Equal(4, answer.Length);
@@ -153,11 +153,8 @@ namespace PanelConfigSuite.Tests
             {
                 using (new PanelService())
                 {
-                    byte[] answer;
-                    Assert.Equal((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("BLI", new[] { 4 }.ToList(), out answer));
-                    Assert.Equal(4, BitConverter.ToInt32(answer, 0));
-                    Assert.Equal((int)DefStatus.SELMERIA_SUCCESS, MCUSetting.Exchange("DL?", new[] { 0 }.ToList(), out answer));
-                    Assert.Equal(3, BitConverter.ToInt32(answer, 0)); // the RGB groups of stubs/panel.json
+                    Assert.Equal(4, PanelServiceTests.Number("BLI", 4));
+                    Assert.Equal(3, PanelServiceTests.Number("DL?", 0)); // the RGB groups of stubs/panel.json
                 }
             }
             finally
