@@ -35,7 +35,7 @@ namespace PanelConfigSuite.Tests
                 var brightness = new MCUBrightnessValue();
                 SetThenGet(brightness.SetBrightnessValue, brightness.GetBrightnessValue, 3);
                 var panelTouch = new MCUPanelTouchControl();
-                SetThenGet(panelTouch.SetPantelTouchControl, panelTouch.GetPanelTouchControl, (int)DefPanelTouch.TOUCH_DISABLED);
+                SetThenGet(panelTouch.SetPanelTouchControl, panelTouch.GetPanelTouchControl, (int)DefPanelTouch.TOUCH_DISABLED);
                 var osd = new MCUOSDConfig();
                 SetThenGet(osd.SetOSDConfig, osd.GetOSDConfig, (int)DefOSDConfig.OSD_CONFIG_DISABLED);
             }

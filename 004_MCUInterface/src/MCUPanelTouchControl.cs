@@ -14,7 +14,7 @@ namespace MCUInterface
             return Get(ReadQuery, ref value);
         }
 
-        public int SetPantelTouchControl(int value)
+        public int SetPanelTouchControl(int value)
         {
             return Set(value);
         }

@@ -92,11 +92,11 @@ namespace MCUInterface
         /// </summary>
         private void GetOSDConfigFromMCU()
         {
-            MCUOSDConfig MCUOSDConfig = new MCUOSDConfig();
+            MCUOSDConfig osdConfig = new MCUOSDConfig();
 
             try
             {
-                MCUOSDConfig.GetOSDConfig(ref OSDConfig);
+                osdConfig.GetOSDConfig(ref OSDConfig);
                 Console.WriteLine("GetOSDConfig:" + OSDConfig.ToString());
             }
             catch (Exception ex)
@@ -107,11 +107,11 @@ namespace MCUInterface
 
         private void GetPanelTouchControlFromMCU()
         {
-            MCUPanelTouchControl MCUPanelTouchControl = new MCUPanelTouchControl();
+            MCUPanelTouchControl panelTouchControl = new MCUPanelTouchControl();
 
             try
             {
-                MCUPanelTouchControl.GetPanelTouchControl(ref PanelTouchControl);
+                panelTouchControl.GetPanelTouchControl(ref PanelTouchControl);
                 Console.WriteLine("GetPanelTouchControl:" + PanelTouchControl.ToString());
             }
             catch (Exception ex)
@@ -714,9 +714,9 @@ namespace MCUInterface
                 this.ButtonLock();
             }));
 
-            MCUPanelTouchControl bPanelTouchControl = new MCUPanelTouchControl();
+            MCUPanelTouchControl panelTouchControl = new MCUPanelTouchControl();
 
-            e.Result = bPanelTouchControl.SetPantelTouchControl((Int32)e.Argument);
+            e.Result = panelTouchControl.SetPanelTouchControl((Int32)e.Argument);
 
             if ((Int32)e.Result == (int)DefStatus.SELMERIA_SUCCESS)
             {
@@ -752,9 +752,9 @@ namespace MCUInterface
                 this.ButtonLock();
             }));
 
-            MCUOSDConfig mCUOSDConfig = new MCUOSDConfig();
+            MCUOSDConfig osdConfig = new MCUOSDConfig();
 
-            e.Result = mCUOSDConfig.SetOSDConfig((Int32)e.Argument);
+            e.Result = osdConfig.SetOSDConfig((Int32)e.Argument);
 
             if ((Int32)e.Result == (int)DefStatus.SELMERIA_SUCCESS)
             {
