@@ -254,7 +254,7 @@ namespace MCUInterface
             }
             // The device brightness is shown on the 0 to 10 slider. Values outside that range are
             // clamped by the slider.
-            sBrightness.Value = (double)BrightnessValue;
+            sBrightness.Value = BrightnessValue;
 
             switch (PanelTouchControl)
             {
@@ -373,7 +373,7 @@ namespace MCUInterface
             // with the current ExecutableFile and ArgumentsString. Those two fields are only
             // refreshed from the text boxes when "Program execution" is applied, so other Apply
             // buttons write back the values already held.
-            if (e.Error == null && (int)e.Result == 0)
+            if (e.Error == null && (int)e.Result == (int)DefStatus.SELMERIA_SUCCESS)
             {
                 WriteExecutionFilePathToRegistry();
 
