@@ -38,7 +38,7 @@ namespace TorreVik.Controller
             UARTCommand uartCommand = new UARTCommand();
 
             int len = 0;
-            List<int> sendData = new List<int> { (int)0x00 };
+            List<int> sendData = new List<int> { 0x00 };
             SendCmd = uartCommand.PrepareUARTCommand("DL?", sendData, ref len);
             SendCmdLen = len;
 
@@ -51,7 +51,7 @@ namespace TorreVik.Controller
             var payload = string.Empty;
             for (int i = 0; i < rgbCount; i++)
             {
-                sendData = new List<int> { (byte)i };
+                sendData = new List<int> { i };
                 SendCmd = uartCommand.PrepareUARTCommand("DLN", sendData, ref len);
                 SendCmdLen = len;
                 var queryResult = QueryECDISRGBCount();

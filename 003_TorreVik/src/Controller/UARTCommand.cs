@@ -82,7 +82,7 @@ namespace TorreVik.Controller
                         sendCmd[sendCmdLen++] = CalculateIDCHK(datavalue, bLen);
                     } else {
                         bLen = 0;
-                        sendCmd[sendCmdLen++] = (byte)0; // Read command has '0' data length
+                        sendCmd[sendCmdLen++] = 0; // Read command has '0' data length
                         sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
                     }
                     break;
@@ -112,12 +112,12 @@ namespace TorreVik.Controller
                 case "TYP":     // Read only command without space between commands
                 case "MAN":     // Read only command without space between commands
                     bLen = 0;
-                    sendCmd[sendCmdLen++] = (byte)0; // Read command has '0' data length
+                    sendCmd[sendCmdLen++] = 0; // Read command has '0' data length
                     sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
                     break;
                 case "DL?":     // Read only command, without space between commands
                     bLen = 0;
-                    sendCmd[sendCmdLen++] = (byte)0; // Read command has '0' data length
+                    sendCmd[sendCmdLen++] = 0; // Read command has '0' data length
                     sendCmd[sendCmdLen++] = CalculateIHCHK(sendCmd, sendCmdLen);
                     break;
                 // Any count other than one is treated as two bytes, so fewer than two values
@@ -181,11 +181,11 @@ namespace TorreVik.Controller
         {
             byte[] dataBuf;
             int iCommand = _lenPosition;
-            int m_len = command[iCommand];
-            dataBuf = new byte[m_len];
+            int dataLen = command[iCommand];
+            dataBuf = new byte[dataLen];
 
             iCommand += 2;
-            for(int i=0; i<m_len; i++)
+            for(int i=0; i<dataLen; i++)
             {
                 dataBuf[i] = command[iCommand++];
                 NamedPipeServer.logger.LogEvent("data " + i.ToString() + " = " + dataBuf[i].ToString("X2"));
@@ -288,12 +288,12 @@ namespace TorreVik.Controller
             foreach (ManagementObject queryObj in searcher.Get())
             {
                 string[] modelNameStr = (string[])queryObj["ConfigOptions"];
-                int localNumber = 1;
+                int modelIndex = 1;
                 if (modelNameStr[1].Length < 5) //The array could be smaller depends on target, if less then 5, use [0] index for Model string.
                 {
-                    localNumber = 0;
+                    modelIndex = 0;
                 }
-                modelName = modelNameStr[localNumber].Substring(0,10);
+                modelName = modelNameStr[modelIndex].Substring(0,10);
             }
 
             return modelName;
