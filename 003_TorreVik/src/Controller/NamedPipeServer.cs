@@ -105,10 +105,8 @@ namespace TorreVik.Controller
 
         protected override void ConvertMsgToCommand(string message)
         {
-            Message requestMsg = new Message();
-
             int cmdLen = 0;
-            requestMsg = JsonConvert.DeserializeObject<Message>(message);
+            Message requestMsg = JsonConvert.DeserializeObject<Message>(message);
             _requestMsgType = requestMsg.Type;
             var sendCmd = _uartCommand.PrepareUARTCommand(requestMsg.Type, requestMsg.Value, ref cmdLen);
             OSDOperationFactory osdOperationFactory = new OSDOperationFactory(Serial, sendCmd, cmdLen);
@@ -122,8 +120,6 @@ namespace TorreVik.Controller
 
         protected override void SendMsgToUtility()
         {
-            var buffer = new object();
-            var js = JsonConvert.SerializeObject(_recvMessage);
             byte[] sendData;
             if (_recvMessage.Formate == (int)MSG_Formate.INTEGER)
             {
@@ -134,7 +130,7 @@ namespace TorreVik.Controller
                 sendData = _recvMessage.Data;
             }
             sendData.Reverse();
-            var result = _npServer.BeginWrite(sendData, 0, sendData.Length, null, buffer);
+            var result = _npServer.BeginWrite(sendData, 0, sendData.Length, null, null);
             while (!result.IsCompleted)
             {
                 Thread.Sleep(1);
