@@ -21,11 +21,11 @@ namespace FuncButtonTouch
         /// </summary>
         private void AppStartup(object sender, StartupEventArgs e)
         {
-            bool flag = false;
-            // Requests ownership of the named mutex; flag comes back false when another process
+            bool createdNew = false;
+            // Requests ownership of the named mutex; createdNew comes back false when another process
             // already created it under this name, so this second instance exits at once.
-            mutex = new Mutex(true, "Function Button Touch Application", out flag);
-            if (!flag)
+            mutex = new Mutex(true, "Function Button Touch Application", out createdNew);
+            if (!createdNew)
             {
                 // program is alreay executed
                 System.Environment.Exit(0);                
